@@ -1,0 +1,91 @@
+using System;
+using System.Diagnostics;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace NetworkWatcher {
+    public partial class MainWindow : Window {
+
+        public bool isRunning;
+
+        Process theProcess;
+
+        public MainWindow() {
+            InitializeComponent();
+            comboBox1.SelectedIndex = 0;
+            isRunning = false;
+            buttonExecute_Click(null, null);
+        }
+
+        void MakeGuiReady() {
+            this.Cursor = textBox1.Cursor = Cursors.Arrow;
+            buttonExecute.Content = "Execute";
+            buttonExecute.Foreground = System.Windows.Media.Brushes.Black;
+            isRunning = false;
+        }
+
+        void MakeGuiBusy() {
+            isRunning = true;
+            buttonExecute.Content = "Cancel";
+            buttonExecute.Foreground = System.Windows.Media.Brushes.Red;
+            this.Cursor = textBox1.Cursor = Cursors.Wait;
+            buttonExecute.Cursor = Cursors.Arrow;
+        }
+
+        public void StartTheProcess(string command) {
+            ProcessStartInfo info = new ProcessStartInfo("cmd.exe", "/c " + command);
+            info.CreateNoWindow = true;
+            info.RedirectStandardOutput = true;
+            info.RedirectStandardError = true;
+            info.UseShellExecute = false;
+
+            theProcess = new Process();
+            theProcess.StartInfo = info;
+            theProcess.OutputDataReceived += OutputHandler;
+            theProcess.ErrorDataReceived += OutputHandler;
+            theProcess.Start();
+
+            theProcess.BeginOutputReadLine();
+            theProcess.BeginErrorReadLine();
+
+            theProcess.WaitForExit();
+        }
+
+        public void StopTheProcess() {
+            theProcess.CancelOutputRead();
+            theProcess.CancelErrorRead();
+            theProcess.Kill();
+            textBox1.AppendText("\nCANCELLED.\n");
+        }
+
+        private void OutputHandler(object sendingProcess, DataReceivedEventArgs outLine) {
+            textBox1.Dispatcher.Invoke(() => {
+                textBox1.AppendText(outLine.Data + "\n");
+            });
+        }
+
+        async void buttonExecute_Click(object sender, RoutedEventArgs e) {
+            if (isRunning) {
+                StopTheProcess();
+            } else {
+                MakeGuiBusy();
+                textBox1.Clear();
+                string command = (string)(comboBox1.SelectedItem as ComboBoxItem).Content;
+                await System.Threading.Tasks.Task.Factory.StartNew(() => StartTheProcess(command));
+            }
+            MakeGuiReady();
+        }
+
+        private void About_Click(object sender, RoutedEventArgs e) {
+            MessageBox.Show(
+                "This program displays, in a window, the output of various Windows commands that probe the network. This saves you the effort of memorizing and typing the commands and also makes it easy to copy and paste the output.\r\n\r\nThe first (default) command executes immediately.  After choosing any other command you must press Execute.\r\n\r\nDistributed as free software, without warranty, by Example Software Co., Springfield, USA.",
+                "About Network Watcher",MessageBoxButton.OK
+            );
+        }
+
+        private void Compliments_Click(object sender, RoutedEventArgs e) {
+            System.Diagnostics.Process.Start("http://www.software-maker.example");
+        }
+    }
+}
