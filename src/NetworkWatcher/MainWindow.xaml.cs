@@ -55,7 +55,8 @@ namespace NetworkWatcher {
         public void StopTheProcess() {
             theProcess.CancelOutputRead();
             theProcess.CancelErrorRead();
-            theProcess.Kill();
+            // Kill the whole tree: killing cmd.exe alone leaves the command running and the output wait hung.
+            Process.Start(new ProcessStartInfo("taskkill", "/T /F /PID " + theProcess.Id) { CreateNoWindow = true, UseShellExecute = false }).WaitForExit();
             textBox1.AppendText("\nCANCELLED.\n");
         }
 
