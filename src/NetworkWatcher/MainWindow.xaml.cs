@@ -13,13 +13,13 @@ namespace NetworkWatcher {
 
         public MainWindow() {
             InitializeComponent();
-            comboBox1.SelectedIndex = 0;
+            comboBoxCommand.SelectedIndex = 0;
             isRunning = false;
             buttonExecute_Click(null, null);
         }
 
         void MakeGuiReady() {
-            this.Cursor = textBox1.Cursor = Cursors.Arrow;
+            this.Cursor = textBoxOutput.Cursor = Cursors.Arrow;
             buttonExecute.Content = "Execute";
             buttonExecute.Foreground = System.Windows.Media.Brushes.Black;
             isRunning = false;
@@ -29,7 +29,7 @@ namespace NetworkWatcher {
             isRunning = true;
             buttonExecute.Content = "Cancel";
             buttonExecute.Foreground = System.Windows.Media.Brushes.Red;
-            this.Cursor = textBox1.Cursor = Cursors.Wait;
+            this.Cursor = textBoxOutput.Cursor = Cursors.Wait;
             buttonExecute.Cursor = Cursors.Arrow;
         }
 
@@ -57,12 +57,12 @@ namespace NetworkWatcher {
             theProcess.CancelErrorRead();
             // Kill the whole tree: killing cmd.exe alone leaves the command running and the output wait hung.
             Process.Start(new ProcessStartInfo("taskkill", "/T /F /PID " + theProcess.Id) { CreateNoWindow = true, UseShellExecute = false }).WaitForExit();
-            textBox1.AppendText("\nCANCELLED.\n");
+            textBoxOutput.AppendText("\nCANCELLED.\n");
         }
 
         private void OutputHandler(object sendingProcess, DataReceivedEventArgs outLine) {
-            textBox1.Dispatcher.Invoke(() => {
-                textBox1.AppendText(outLine.Data + "\n");
+            textBoxOutput.Dispatcher.Invoke(() => {
+                textBoxOutput.AppendText(outLine.Data + "\n");
             });
         }
 
@@ -71,8 +71,8 @@ namespace NetworkWatcher {
                 StopTheProcess();
             } else {
                 MakeGuiBusy();
-                textBox1.Clear();
-                string command = (string)(comboBox1.SelectedItem as ComboBoxItem).Content;
+                textBoxOutput.Clear();
+                string command = (string)(comboBoxCommand.SelectedItem as ComboBoxItem).Content;
                 await System.Threading.Tasks.Task.Factory.StartNew(() => StartTheProcess(command));
             }
             MakeGuiReady();
